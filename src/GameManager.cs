@@ -337,8 +337,8 @@ public class GameManager : MonoSingleton<GameManager>
         // The cast drops fractions each round: 59.9 s is saved as 59.
         CarUserDataManager.Instance.GameplayTime += (int)gameplayTimer;
 
-        // Fires at every round end while the stored total is at or past the target.
-        if (CarUserDataManager.Instance.GameplayTime >= GameSettings.PlayerTargetSeconds)
+        // Fires once, at the round end where the stored total reaches the target.
+        if (isCountingGameplayTime && CarUserDataManager.Instance.GameplayTime >= GameSettings.PlayerTargetSeconds)
         {
             FirePlayerTargetEvent();
             isCountingGameplayTime = false;

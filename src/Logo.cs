@@ -34,4 +34,9 @@ public class Logo : RGMonoBehaviour
 
         iTween.ValueTo(gameObject, hash);
     }
+
+    void OnColorUpdated(Color color)
+    {
+        sprite.color = color;
+    }
 }

@@ -5,6 +5,13 @@ using UnityEngine;
 public enum MissionsType {
     SingleRound,
     Meta,
+    TotalPerfects,
+    ConsecInitialPerfects,
+    MaxConsecPerfectCount,
+    TimesEnteredFever,
+    Score,
+    Crashes,
+    RubiesCollected,
 }
 
 /// <summary>

@@ -151,7 +151,6 @@ namespace GarnoNo
                 if (OnAdsRemoved != null)
                     OnAdsRemoved(e);
 
-                string localizedPrice = e.purchasedProduct.metadata.localizedPriceString;
                 string isoCurrencyCode = e.purchasedProduct.metadata.isoCurrencyCode;
 
                 // The receipt is Unity IAP's JSON wrapper. Its Payload string holds the store's
@@ -161,10 +160,7 @@ namespace GarnoNo
                 {
                     string payload = (string)decode["Payload"]; // The `Payload contains the receipt to send to Tenjin.
                     string ProductId = e.purchasedProduct.definition.id;
-                    double localizedPriceValue = 0;
-                    // If parsing fails, the price stays 0. localizedPriceString can carry a
-                    // currency symbol, and "$0.99" does not parse with the default number styles.
-                    double.TryParse(localizedPrice, out localizedPriceValue);
+                    double localizedPriceValue = (double)e.purchasedProduct.metadata.localizedPrice;
 
                     Dictionary<string, object> payloadDictionary = (Dictionary<string, object>)MiniJson.JsonDecode(payload);
 

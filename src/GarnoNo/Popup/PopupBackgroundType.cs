@@ -1,0 +1,9 @@
+namespace GarnoNo.Popup
+{
+	public enum PopupBackgroundType
+	{
+		None,
+		WithBlur,
+		WithDarkBG
+	}
+}

@@ -1,0 +1,10 @@
+public enum RoadTypes
+{
+    Straight,
+    LeftHalfTurn,
+    RightHalfTurn,
+    LeftFullTurn,
+    RightFullTurn,
+    LeftBackTurn,
+    RightBackTurn
+}

@@ -1,0 +1,18 @@
+// Stand-in for the GameAnalytics SDK (GameAnalyticsSDK): prints each progression event.
+namespace GameAnalyticsSDK
+{
+    public enum GAProgressionStatus { Undefined, Start, Complete, Fail }
+
+    public static class GameAnalytics
+    {
+        public static void NewProgressionEvent(GAProgressionStatus status, string progression01)
+        {
+            StandIn.Driver.Output("GameAnalytics: " + status + " " + progression01);
+        }
+
+        public static void NewProgressionEvent(GAProgressionStatus status, string progression01, int score)
+        {
+            StandIn.Driver.Output("GameAnalytics: " + status + " " + progression01 + " score " + score);
+        }
+    }
+}
