@@ -33,6 +33,7 @@ public static class GameScene
     static List<BaseMission> missions;
     static List<AudioClip> clips, screechClips;
     static List<AudioMixerGroup> groups;
+    static AudioMixerGroup screechGroup;
     static Sprite blank;
     static List<PoolableObject> pooled;
     static PopupMarket marketTemplate;
@@ -68,8 +69,8 @@ public static class GameScene
         managers.Add<CarLoadingManager>();
         managers.Add<CarUserDataManager>(new { carDetails = cars });
         managers.Add<PurchaseManager>();
-        managers.Add<AdsManager>(new { bannerAdUnitId = "banner-unit", interstitialAdUnitId = "interstitial-unit", rewardedAdUnitId = "rewarded-unit" });
-        managers.Add<TenjinSDKManager>(new { apiKey = "tenjin-key" });
+        managers.Add<AdsManager>();
+        managers.Add<TenjinSDKManager>();
         managers.Add<ObjectPooler>(new { prefabs = pooled });
 
         // The rig follows the car; the camera on its child shakes.
@@ -94,6 +95,7 @@ public static class GameScene
         var roads = Obj("Roads");
         var highScoreLine = Obj("HighScoreLine");
         highScoreLine.AddComponent<SpriteRenderer>();
+        Obj("Text", highScoreLine.transform).AddComponent<TextMeshPro>().text = "BEST";
         Trigger(highScoreLine, 2f * W, 0.2f);
         var line = highScoreLine.Add<HighScoreLine>(new { highscoreAnimator = highScoreLine.AddComponent<Animator>() });
         highScoreLine.SetActive(false);
@@ -123,14 +125,14 @@ public static class GameScene
 
         Obj("SoundManager").Add<SoundManager>(new
         {
-            clips, groups, tireScreechingClips = screechClips, tireScreechingGroup = groups[0], ScreechVolume = 0.6f,
+            clips, groups, tireScreechingClips = screechClips, tireScreechingGroup = screechGroup, ScreechVolume = 0.6f,
         });
         Obj("MissionsManager").Add<MissionsManager>(new { missions });
         Obj("DailyRewardsManager").Add<DailyRewardsManager>();
-        Obj("GameCenterManager").Add<GameCenterManager>(new { leaderboardId = "best_score" });
+        Obj("GameCenterManager").Add<GameCenterManager>();
         Obj("HapticFeedback").Add<iOSHapticFeedback>();
 
-        BuildUI(out var ui);
+        var ui = BuildUI();
         Obj("GameManager").Add<GameManager>(new
         {
             GameSettings = settings, car, cameraZoom = zoom, shake, endGamePanel = ui.EndGame, tutorial = ui.Tutorial,
@@ -181,9 +183,9 @@ public static class GameScene
         public Currency Currency;
     }
 
-    static void BuildUI(out UIParts ui)
+    static UIParts BuildUI()
     {
-        ui = new UIParts();
+        var ui = new UIParts();
         var canvas = UI("Canvas", null, 0f, 0f, 750f, 1334f).transform;
 
         var currency = UI("Currency", canvas, 250f, 600f);
@@ -214,8 +216,8 @@ public static class GameScene
         // The end panel, with the continue offer and the restart prompt.
         var end = UI("EndGamePanel", canvas);
         var continueObject = UI("ContinuePanel", end.transform, 0f, -200f);
-        var continueButton = Button("ContinueButton", continueObject.transform, 0f, 0f);
-        var noThanks = Button("NoThanksButton", continueObject.transform, 0f, -100f);
+        var continueButton = Button("ContinueButton", continueObject.transform, 0f, 0f, false, "CONTINUE");
+        var noThanks = Button("NoThanksButton", continueObject.transform, 0f, -100f, false, "NO THANKS");
         ui.Continue = continueObject.Add<ContinuePanel>(new
         {
             countdownText = Text("Countdown", continueObject.transform, "", 0f, 100f),
@@ -293,13 +295,13 @@ public static class GameScene
         blur.gameObject.SetActive(false);
         dark.gameObject.SetActive(false);
         popups.Add<PopupManager>(new { parent = popups.transform, blurImage = blur, darkBackground = dark, bgType = PopupBackgroundType.WithDarkBG });
+        return ui;
     }
 
     static MenuButtonItem MenuItem(Transform menu, string name, float x, float y)
     {
         var button = Button(name, menu, x, y);
-        var badge = UI("Notification", button.transform, 30f, 30f, 24f, 24f);
-        badge.AddComponent<Image>();
+        var badge = Text("Notification", button.transform, "!", 30f, 30f).gameObject;
         badge.transform.localScale = Vector3.one * 0.1f;
         badge.SetActive(false);
         return button.gameObject.Add<MenuButtonItem>(new { notificationIcon = badge });
@@ -318,11 +320,12 @@ public static class GameScene
         return component.gameObject;
     }
 
-    static Button Button(string name, Transform parent, float x = 0f, float y = 0f, bool animated = false)
+    static Button Button(string name, Transform parent, float x = 0f, float y = 0f, bool animated = false, string label = null)
     {
         var go = UI(name, parent, x, y, 80f, 80f);
         go.AddComponent<Image>();
         if (animated) go.AddComponent<Animator>();
+        if (label != null) Text("Label", go.transform, label);
         return go.AddComponent<Button>();
     }
 
@@ -392,6 +395,7 @@ public static class GameScene
         var sounds = Enum.GetNames(typeof(AudioTypes));
         clips = sounds.Select(n => AudioClip.Create(n, 22050, 1, 44100, false)).ToList();
         groups = sounds.Select(n => new AudioMixerGroup { name = n }).ToList();
+        screechGroup = new AudioMixerGroup { name = "TireScreech" };
         screechClips = new List<AudioClip> { AudioClip.Create("Screech1", 66150, 1, 44100, false), AudioClip.Create("Screech2", 66150, 1, 44100, false) };
 
         pooled = new List<PoolableObject>
@@ -489,38 +493,32 @@ public static class GameScene
     }
 
     /// <summary>
-    /// Up BL, round a pivot BR to the side through 270 degrees, then out along -x across its own
-    /// entry; the walls are open where the two pieces cross.
+    /// A U-turn: up BL, half a turn round a pivot BR to the side, and BL back down beside the
+    /// entry. Its index point switches the car between the road levels, since the road after it
+    /// crosses earlier road.
     /// </summary>
     static RoadBackTurn BackTurn()
     {
         var road = RoadRoot("RoadBackTurn");
         var t = road.transform;
         var walls = new List<GameObject>();
-        float c = BL - BR; // the exit's centre line
         var text = IndexText(t, BR, BL);
-        IndexPoint(t, BR, c, 90f, text, true);
-        foreach (var x in new[] { -W, W })
+        IndexPoint(t, 2f * BR, BL, 180f, text, true);
+        foreach (var x in new[] { -W, W, 2f * BR - W, 2f * BR + W })
         {
-            BoxWall(t, x, (c - W) / 2f, 0.2f, c - W, walls);
-            BoxWall(t, x, (c + W + BL) / 2f, 0.2f, BL - c - W, walls);
+            BoxWall(t, x, BL / 2f, 0.2f, BL, walls);
         }
-        foreach (var y in new[] { c - W, c + W })
-        {
-            BoxWall(t, (W + BR) / 2f, y, BR - W, 0.2f, walls);
-            BoxWall(t, (BR - BL - W) / 2f, y, BL - BR - W, 0.2f, walls);
-        }
-        ArcWall(t, BR, BL, BR + W, 180f, -90f, walls);
-        var enterRoad = Obj("EnterRoad", t, 0f, c);
+        ArcWall(t, BR, BL, BR + W, 180f, 0f, walls);
+        var enterRoad = Obj("EnterRoad", t, 0f, BL / 2f);
         enterRoad.AddComponent<SpriteRenderer>();
-        var exitRoad = Obj("ExitRoad", t, 0f, c);
+        var exitRoad = Obj("ExitRoad", t, 2f * BR, BL / 2f);
         exitRoad.AddComponent<SpriteRenderer>();
         return Finish<RoadBackTurn>(road, walls, new
         {
             Pin = PinAt(t, BR, BL),
-            EndPoint = Obj("EndPoint", t, BR - BL, c, 90f).transform,
+            EndPoint = Obj("EndPoint", t, 2f * BR, 0f, 180f).transform,
             PivotPoint = Obj("PivotPoint", t, BR, BL).transform,
-            PerfectPoint = Obj("PerfectPoint", t, BR, c, 90f).transform,
+            PerfectPoint = Obj("PerfectPoint", t, 2f * BR, BL, 180f).transform,
             EnterRoad = enterRoad.transform, ExitRoad = exitRoad.transform, RoadIndexText = text,
         });
     }
@@ -645,13 +643,11 @@ public static class GameScene
         var tap = tile.AddComponent<Button>();
         var shadow = UI("CarShadow", tile.transform).AddComponent<Image>();
         var image = UI("CarImage", tile.transform).AddComponent<Image>();
-        var instagram = Button("InstagramButton", tile.transform, 0f, -60f);
+        var instagram = Button("InstagramButton", tile.transform, 0f, -60f, false, "FOLLOW");
         var video = Button("VideoButton", tile.transform, 0f, -60f);
-        var daily = UI("DailyButton", tile.transform, 0f, -60f);
-        daily.AddComponent<Image>();
-        var select = Button("SelectButton", tile.transform, 0f, -60f);
-        var selected = UI("SelectedIcon", tile.transform, 0f, -60f);
-        selected.AddComponent<Image>();
+        var daily = Text("DailyButton", tile.transform, "DAILY REWARD", 0f, -60f).gameObject;
+        var select = Button("SelectButton", tile.transform, 0f, -60f, false, "SELECT");
+        var selected = Text("SelectedIcon", tile.transform, "SELECTED", 0f, -60f).gameObject;
         selected.AddComponent<Animator>();
         var buy = Button("BuyButton", tile.transform, 0f, -60f);
         var item = tile.Add<MarketCarItem>(new
@@ -689,7 +685,7 @@ public static class GameScene
             unlockRandomButton = randomButton, randomUnlockPriceText = Text("Price", random.transform, ""),
             randomText = Text("Text", random.transform, "UNLOCK RANDOM"),
         });
-        scroll.Add<ScrollHapticController>(new { scrollRect });
+        scroll.Add<ScrollHapticController>(new { scrollRect, sensitivity = 120f }); // a tick per tile
         var market = popup.Add<PopupMarket>(new { marketHandler = handler, rubyBonusButton = bonusButton });
         Driver.Wire(close.onClick, market, "CloseButtonPressed");
         Driver.Wire(bonus.onClick, bonusButton, "OnTap");
@@ -708,7 +704,7 @@ public static class GameScene
         var progress = UI("Progress", row.transform);
         progress.AddComponent<Image>();
         Text("Text", progress.transform, "");
-        Button("ClaimButton", row.transform);
+        Button("ClaimButton", row.transform, 0f, 0f, false, "CLAIM");
         Text("Price", Button("SkipButton", row.transform).transform, "");
         row.SetActive(false);
         var missionsPopup = popup.Add<MissionsPopup>(new { rowTemplate = row });

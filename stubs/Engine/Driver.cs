@@ -85,6 +85,11 @@ namespace StandIn
 
         public static IEnumerable<GameObject> Objects() => Runtime.SceneOrder();
 
+        // The texts that the latest frame's OnGUI showed; ClickGui clicks the GUI button with that text next frame.
+        public static IReadOnlyList<string> GuiShown() => GUILayout.StandInShown;
+
+        public static void ClickGui(string text) => GUILayout.StandInPendingClick = text;
+
         public static string PathOf(GameObject go)
         {
             var names = new List<string>();

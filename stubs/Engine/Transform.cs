@@ -36,8 +36,15 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
-            set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+            get { return parentTransform == null ? localRot : parentTransform.rotation * MirrorZ(localRot); }
+            set { localRot = parentTransform == null ? value : MirrorZ(Quaternion.Inverse(parentTransform.rotation) * value); }
+        }
+
+        // Under a parent mirrored on one axis (a flipped road), a turn round z goes the other way.
+        private Quaternion MirrorZ(Quaternion q)
+        {
+            var s = parentTransform.lossyScale;
+            return (s.x < 0f) != (s.y < 0f) ? new Quaternion(q.x, -q.y, -q.z, q.w) : q;
         }
 
         public Vector3 eulerAngles
