@@ -1,7 +1,7 @@
 // Stand-in for the GameAnalytics SDK (GameAnalyticsSDK): prints each progression event.
 namespace GameAnalyticsSDK
 {
-    public enum GAProgressionStatus { Undefined, Start, Complete, Fail }
+    public enum GAProgressionStatus { Start, Complete }
 
     public static class GameAnalytics
     {

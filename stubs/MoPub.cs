@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class MoPub
 {
-    public enum AdPosition { TopCenter, BottomCenter }
+    public enum AdPosition { BottomCenter }
 
     private static readonly HashSet<string> readyVideos = new HashSet<string>();
 

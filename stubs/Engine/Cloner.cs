@@ -21,7 +21,7 @@ namespace UnityEngine
             public int GetHashCode(object o) => RuntimeHelpers.GetHashCode(o);
         }
 
-        internal static Object Instantiate(Object original, Transform parent, bool useParent, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Transform parent, bool useParent)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
@@ -49,8 +49,8 @@ namespace UnityEngine
             }
             else
             {
-                t.position = position ?? source.transform.position;
-                t.rotation = rotation ?? source.transform.rotation;
+                t.position = source.transform.position;
+                t.rotation = source.transform.rotation;
             }
             if (!Runtime.building && root.activeInHierarchy) Runtime.Activate(root);
             return (Object)copies[original];

@@ -30,7 +30,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
         internal int yieldFrame;
@@ -40,7 +39,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
     }
@@ -112,14 +110,6 @@ namespace UnityEngine
             if (c != null) c.done = true;
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var c in running)
-            {
-                if (c.owner == owner && c.routine == routine) c.done = true;
-            }
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var c in running)
@@ -176,16 +166,6 @@ namespace UnityEngine
         internal static void Invoke(MonoBehaviour owner, string method, float delay)
         {
             timers.Add(new Timer { owner = owner, method = method, due = Time.time + delay });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            timers.RemoveAll(t => t.owner == owner && (method == null || t.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return timers.Exists(t => t.owner == owner && (method == null || t.method == method));
         }
 
         internal static void Clear()

@@ -15,10 +15,6 @@ namespace UnityEngine
         private int layerIndex;
         internal bool keptOnLoad;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
@@ -96,13 +92,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (var required in require.Types)
-                {
-                    if (GetComponent(required) == null) AddComponent(required);
-                }
-            }
             var component = (Component)Activator.CreateInstance(type, true);
             if (component is RectTransform rect)
             {
@@ -125,19 +114,9 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(type.IsInstanceOfType);
-        }
-
         public T[] GetComponents<T>()
         {
             return components.OfType<T>().ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -157,17 +136,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
@@ -179,23 +147,6 @@ namespace UnityEngine
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        public static GameObject Find(string name)
-        {
-            var path = name.TrimStart('/');
-            foreach (var go in Runtime.SceneOrder())
-            {
-                if (!go.activeInHierarchy) continue;
-                var full = StandIn.Driver.PathOf(go);
-                if (name.StartsWith("/") ? full == path : full == path || full.EndsWith("/" + path)) return go;
-            }
-            return null;
         }
     }
 }

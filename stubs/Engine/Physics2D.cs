@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum ForceMode2D { Force, Impulse }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum RigidbodyType2D { Dynamic, Static }
 
     public sealed class Rigidbody2D : Component
     {
@@ -19,12 +19,6 @@ namespace UnityEngine
         public float gravityScale { get; set; } = 1f;
         public RigidbodyType2D bodyType { get; set; }
         public bool simulated { get; set; } = true;
-
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
 
         public Vector2 position
         {
@@ -44,11 +38,6 @@ namespace UnityEngine
         {
             if (mode == ForceMode2D.Impulse) velocity += force / mass;
             else this.force += force;
-        }
-
-        public void MovePosition(Vector2 position)
-        {
-            this.position = position;
         }
     }
 
@@ -103,8 +92,6 @@ namespace UnityEngine
     {
         private Rigidbody2D body;
         internal bool configured;
-
-        public bool enableCollision { get; set; }
 
         public Rigidbody2D connectedBody
         {
@@ -162,8 +149,6 @@ namespace UnityEngine
         {
             ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
         }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
 
         internal static void Reset()
         {

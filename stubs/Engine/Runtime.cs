@@ -10,7 +10,6 @@ namespace UnityEngine
         // While a scene is built no message runs.
         internal static bool building;
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        internal static string activeScene = "";
         internal static string pendingScene;
 
         private static readonly List<GameObject> objects = new List<GameObject>();
@@ -221,7 +220,6 @@ namespace UnityEngine
             {
                 DestroyNow(root);
             }
-            activeScene = name;
             building = true;
             try
             {
@@ -317,7 +315,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             timedDestroy.Clear();
             scenes.Clear();
-            activeScene = "";
             pendingScene = null;
             fixedTimeLeft = 0f;
             Coroutines.Clear();

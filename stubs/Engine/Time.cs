@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame(float frameTime)
@@ -50,7 +49,7 @@ namespace UnityEngine
         // What the host holds now, and what the current frame saw.
         internal static bool mouseHeld;
         internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
-        private static bool mouse, mouseDown, mouseUp;
+        private static bool mouse, mouseDown;
         private static HashSet<KeyCode> keys = new HashSet<KeyCode>(), lastKeys = new HashSet<KeyCode>();
 
         public static bool simulateMouseWithTouches { get; set; } = true;
@@ -59,15 +58,11 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) => button == 0 && mouse;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
-        public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !lastKeys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && lastKeys.Contains(key);
 
         internal static void BeginFrame()
         {
             mouseDown = mouseHeld && !mouse;
-            mouseUp = !mouseHeld && mouse;
             mouse = mouseHeld;
             lastKeys = keys;
             keys = new HashSet<KeyCode>(keysHeld);
@@ -75,7 +70,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            mouseHeld = mouse = mouseDown = mouseUp = false;
+            mouseHeld = mouse = mouseDown = false;
             keysHeld.Clear();
             keys.Clear();
             lastKeys.Clear();

@@ -30,11 +30,6 @@ namespace UnityEngine
     {
         [SerializeField] private Keyframe[] m_Keys;
 
-        public AnimationCurve()
-        {
-            m_Keys = new Keyframe[0];
-        }
-
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
@@ -50,62 +45,6 @@ namespace UnityEngine
                 list.Sort((a, b) => a.time.CompareTo(b.time));
                 m_Keys = list.ToArray();
             }
-        }
-
-        public int length => m_Keys.Length;
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, slope),
-                new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        // Returns the new key's index, or -1 when a key already sits at that time.
-        public int AddKey(Keyframe key)
-        {
-            int index = 0;
-            while (index < m_Keys.Length && m_Keys[index].time < key.time)
-            {
-                index++;
-            }
-            if (index < m_Keys.Length && m_Keys[index].time == key.time)
-            {
-                return -1;
-            }
-            var list = new List<Keyframe>(m_Keys);
-            list.Insert(index, key);
-            m_Keys = list.ToArray();
-            return index;
-        }
-
-        // The new key gets the slope between its neighbours as both tangents (flat at the ends).
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index > 0 && index < m_Keys.Length - 1)
-            {
-                var prev = m_Keys[index - 1];
-                var next = m_Keys[index + 1];
-                float slope = (next.value - prev.value) / (next.time - prev.time);
-                m_Keys[index].inTangent = slope;
-                m_Keys[index].outTangent = slope;
-            }
-            return index;
         }
 
         // Cubic Hermite between neighbouring keys; held at the end values outside the keys.

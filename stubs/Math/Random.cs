@@ -15,11 +15,6 @@ namespace UnityEngine
             InitState(DefaultSeed);
         }
 
-        internal static void ResetState()
-        {
-            InitState(DefaultSeed);
-        }
-
         public static void InitState(int seed)
         {
             uint z = (uint)seed;
@@ -70,16 +65,6 @@ namespace UnityEngine
             ulong span = (ulong)Math.Abs((long)maxExclusive - minInclusive);
             ulong r = NextUInt() % span;
             return minInclusive < maxExclusive ? (int)(low + (long)r) : (int)(minInclusive - (long)r);
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = value * 2f * Mathf.PI;
-                float radius = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-            }
         }
     }
 }

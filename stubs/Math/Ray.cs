@@ -18,9 +18,5 @@ namespace UnityEngine
             get => m_Direction;
             set => m_Direction = value.normalized;
         }
-
-        public Vector3 GetPoint(float distance) => origin + m_Direction * distance;
-
-        public override string ToString() => "Origin: " + origin + ", Dir: " + m_Direction;
     }
 }
