@@ -24,6 +24,7 @@ public class SettingsPanel : RGMonoBehaviour
     void Start()
     {
         isOpen = false;
+        AudioListener.volume = IsSoundDisabled ? 0f : 1f;
 
         restoreUIButton.interactable = false;
         hapticUIButton.interactable = false;
@@ -32,6 +33,7 @@ public class SettingsPanel : RGMonoBehaviour
     void Start()
     {
         isOpen = false;
+        AudioListener.volume = IsSoundDisabled ? 0f : 1f;
 
         restoreUIButton.interactable = true;
         hapticUIButton.interactable = true;
