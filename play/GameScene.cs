@@ -481,7 +481,9 @@ public static class GameScene
         var walls = new List<GameObject>();
         var end = ArcPoint(R, 0f, R, 180f - sweep);
         var text = IndexText(t, R, 0f);
-        IndexPoint(t, end.x, end.y, -sweep, text, false);
+        // A little before the end, so a car revived on the next straight does not pass it.
+        var point = ArcPoint(R, 0f, R, 195f - sweep);
+        IndexPoint(t, point.x, point.y, 15f - sweep, text, false);
         ArcWall(t, R, 0f, R + W, 180f, 180f - sweep, walls);
         return Finish<T>(road, walls, new
         {

@@ -204,6 +204,7 @@ public class RoundTests : GameTest
         Assert.Equal((Vector2)Factory.GetNextStraightRoad().transform.position, (Vector2)Car.transform.position);
         Driver.Seconds(1.5f);
         Assert.Equal("2", Text("ResumeCountdown").text);
+        Assert.Equal(10, Game.Score);
         Assert.True(Game.IsFinished);
         Driver.Seconds(1.6f);
         Assert.False(Game.IsFinished);
@@ -365,7 +366,8 @@ public class RoundTests : GameTest
     {
         Begin();
         DriveTo(14);
-        Until(() => Factory.LastEnteredRoad == Factory.GetActiveRoad());
+        var turn = Factory.LastEnteredRoad;
+        Until(() => Factory.LastEnteredRoad != turn && Factory.LastEnteredRoad == Factory.GetActiveRoad());
         Assert.Equal(5f * (1f + 0.4f * 8f / 59f), Car.GetComponent<Rigidbody2D>().velocity.magnitude, 0.1f);
         foreach (var (score, difficulty) in new[] { (3, 0f), (6, 0f), (30, 24f / 59f), (65, 1f), (90, 1f) })
         {
