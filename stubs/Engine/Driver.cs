@@ -27,6 +27,7 @@ namespace StandIn
             PlayerPrefs.DeleteAll();
             LayerMask.Reset();
             Physics2D.Reset();
+            UnityEngine.Random.InitState(UnityEngine.Random.DefaultSeed);
             Application.targetFrameRate = -1;
             FrameTime = 1f / 60f;
             ResetHooks?.Invoke();

@@ -6,7 +6,7 @@ namespace UnityEngine
     // xorshift128, seeded through splitmix32 so that nearby seeds give unrelated sequences.
     public static class Random
     {
-        private const int DefaultSeed = 0x2545F491;
+        internal const int DefaultSeed = 0x2545F491;
 
         private static uint s0, s1, s2, s3;
 
