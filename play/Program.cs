@@ -79,7 +79,7 @@ public static class Program
     /// The first active object, in scene order, whose path ends with the given names and that has
     /// the component.
     /// </summary>
-    static T Find<T>(string path) where T : Component
+    public static T Find<T>(string path) where T : Component
     {
         foreach (var go in Driver.Objects())
         {

@@ -38,16 +38,10 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// The first active object whose path ends with the given names and that has the component.
+    /// The host's lookup: the first active object whose path ends with the given names and that
+    /// has the component.
     /// </summary>
-    protected static T Find<T>(string path) where T : Component
-    {
-        var found = Driver.Objects().Where(o => o.activeInHierarchy)
-            .Where(o => Driver.PathOf(o) == path || Driver.PathOf(o).EndsWith("/" + path))
-            .Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
-        Assert.True(found != null, "no active " + typeof(T).Name + " at " + path);
-        return found;
-    }
+    protected static T Find<T>(string path) where T : Component => Program.Find<T>(path);
 
     protected static void Click(string path)
     {
