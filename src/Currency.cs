@@ -23,9 +23,15 @@ public class Currency : RGMonoBehaviour
 
     public UnityAction OnCurrencyUpdate;
 
+    /// <summary>
+    /// The number on the panel, which trails the saved balance while pieces are flying.
+    /// </summary>
+    private int shownValue;
+
     void Start()
     {
-        valueText.text = RGUserDataManager.Instance.Currency.ToString();
+        shownValue = RGUserDataManager.Instance.Currency;
+        valueText.text = shownValue.ToString();
     }
 
     /// <summary>
@@ -34,6 +40,7 @@ public class Currency : RGMonoBehaviour
     public void SetValuePermanent(int total)
     {
         RGUserDataManager.Instance.Currency = total;
+        shownValue = total;
         valueText.text = total.ToString();
 
         if (OnCurrencyUpdate != null)
@@ -43,14 +50,16 @@ public class Currency : RGMonoBehaviour
     }
 
     /// <summary>
-    /// Sends ruby pieces from the given transform to the panel; each adds its value on arrival, so
-    /// the balance reaches the full amount when the last one lands.
+    /// Saves the new total at once, then sends ruby pieces from the given transform to the panel;
+    /// each brings the shown number up by its value on arrival.
     /// </summary>
     public void AddValueWithAnimation(Transform from, int amount, bool twoStep)
     {
-        if (amount <= 0)
+        RGUserDataManager.Instance.Currency += amount;
+
+        if (OnCurrencyUpdate != null)
         {
-            return;
+            OnCurrencyUpdate();
         }
 
         var startPosition = rubyParent.InverseTransformPoint(from.position);
@@ -84,6 +93,7 @@ public class Currency : RGMonoBehaviour
 
     private void OnRubyArrived(ulong value)
     {
-        SetValuePermanent(RGUserDataManager.Instance.Currency + (int)value);
+        shownValue = Mathf.Min(shownValue + (int)value, RGUserDataManager.Instance.Currency);
+        valueText.text = shownValue.ToString();
     }
 }

@@ -119,13 +119,14 @@ public class MetaTests : GameTest
     }
 
     [Fact]
-    public void RubyBonusAddsTwentyWhenRubiesLand()
+    public void RubyBonusSavesTwentyAtOnceAndShowsThemWhenRubiesLand()
     {
         LoadGame();
         OpenMarket();
         Click("RubyBonusButton");
         Assert.True(Logged("rewarded video"));
-        Assert.Equal(0, Pref("Currency"));
+        Assert.Equal(20, Pref("Currency"));
+        Assert.Equal("0", Text("Currency/Rubies"));
         Driver.Seconds(2f);
         Assert.Equal(20, Pref("Currency"));
         Assert.Equal("20", Text("Currency/Rubies"));
