@@ -194,6 +194,35 @@ public class LibraryTests : GameTest
     }
 
     [Fact]
+    public void ReusedRubyBendsOnItsDistortedFlightAsANewOneDoes()
+    {
+        LoadGame();
+        var pool = MonoSingleton<ObjectPooler>.Instance;
+        Ruby r = null;
+        float Bend(Vector2 target)
+        {
+            r = pool.GetPooledObject<Ruby>();
+            r.transform.localPosition = Vector3.zero;
+            r.MoveTarget = target;
+            r.DistortedMovementSettings.DistortionDirection = Vector2.up;
+            r.DistortedMovement();
+            var widest = 0f;
+            for (var i = 0; i < 300 && r.gameObject.activeSelf; i++)
+            {
+                Driver.Frame();
+                widest = Mathf.Max(widest, Mathf.Abs(r.transform.localPosition.y));
+            }
+            Assert.False(r.gameObject.activeSelf);
+            return widest;
+        }
+        var first = Bend(new Vector2(300, 0));
+        var used = r;
+        Assert.True(first > 50);
+        Assert.Equal(first, Bend(new Vector2(-300, 0)), 1);
+        Assert.Same(used, r);
+    }
+
+    [Fact]
     public void iTweenSamplesSwingAndInfoOpensAddress()
     {
         var move = Obj("Move").Add<MoveSample>().transform;

@@ -40,6 +40,8 @@ namespace GarnoNo.RubyFlow
 
     public UnityEngine.Events.UnityAction<ulong> OnRubyReach;
 
+    private float distortionMagnitude;
+
     public void DistortedMovement()
     {
       StartCoroutine(DistortedFlowRoutine());
@@ -63,7 +65,7 @@ namespace GarnoNo.RubyFlow
       // frames.
       while (distanceVector.sqrMagnitude > 9)
       {
-        var distortionAmount = (DistortedMovementSettings.DistortionDirection.normalized * DistortedMovementSettings.DistortionMagnitude);
+        var distortionAmount = (DistortedMovementSettings.DistortionDirection.normalized * distortionMagnitude);
         // Slows down inside 100 units: at 50 units away the speed is halved.
         var distanceMagnitude = Mathf.Clamp01(distanceVector.magnitude / 100f);
         
@@ -86,17 +88,18 @@ namespace GarnoNo.RubyFlow
     {
       var timer = 0f; 
       var baseDistortion = DistortedMovementSettings.DistortionMagnitude; 
-      // This changes the shared settings object; fade times of 0.1 or less leave the distortion as
-      // it is.
+      // The fade works on a copy, so the settings keep their magnitude for the next flight; fade
+      // times of 0.1 or less leave the distortion as set.
+      distortionMagnitude = baseDistortion;
       while( timer < DistortedMovementSettings.DistortionFadeTime && DistortedMovementSettings.DistortionFadeTime > .1f)
       {
         var t = timer / DistortedMovementSettings.DistortionFadeTime;
-        DistortedMovementSettings.DistortionMagnitude = Mathf.Lerp(baseDistortion, 0, t);
+        distortionMagnitude = Mathf.Lerp(baseDistortion, 0, t);
         timer += TimeManager.DeltaTime;
         yield return null;
       }
       if(DistortedMovementSettings.DistortionFadeTime > .1f)
-        DistortedMovementSettings.DistortionMagnitude = 0;
+        distortionMagnitude = 0;
     }
 
     private void TwoStepFlowRoutine()
