@@ -11,6 +11,5 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
     public int ClaimedCars
     {
         get { return PlayerPrefs.GetInt(ClaimedCarsKey, 0); }
-        set { PlayerPrefs.SetInt(ClaimedCarsKey, value); }
     }
 }

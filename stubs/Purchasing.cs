@@ -57,12 +57,8 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public string localizedPriceString { get; } = "$0.99";
         public decimal localizedPrice { get; } = 0.99m;
         public string isoCurrencyCode { get; } = "USD";
-        public string localizedTitle { get; }
-
-        public ProductMetadata(string title) { localizedTitle = title; }
     }
 
     public class Product
@@ -76,7 +72,7 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            metadata = new ProductMetadata(definition.id);
+            metadata = new ProductMetadata();
         }
     }
 

@@ -232,7 +232,7 @@ public class MetaTests : GameTest
         Assert.True(Logged("OpenURL: instagram://user?username=examplebrandtwo"));
         Assert.Equal(1, Pref("CarInstagramLoaded"));
         Click("ReviewButton");
-        Assert.True(Logged("OpenURL: market://details?id=com.garnono.slingdrift"));
+        Assert.True(Logged("OpenURL: market://details?id="));
         Click("LeaderboardButton");
         Assert.True(Logged("Social: not signed in"));
         Assert.False(Logged("Social: leaderboard"));

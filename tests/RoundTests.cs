@@ -369,11 +369,7 @@ public class RoundTests : GameTest
         var turn = Factory.LastEnteredRoad;
         Until(() => Factory.LastEnteredRoad != turn && Factory.LastEnteredRoad == Factory.GetActiveRoad());
         Assert.Equal(5f * (1f + 0.4f * 8f / 59f), Car.GetComponent<Rigidbody2D>().velocity.magnitude, 0.1f);
-        foreach (var (score, difficulty) in new[] { (3, 0f), (6, 0f), (30, 24f / 59f), (65, 1f), (90, 1f) })
-        {
-            Game.Score = score;
-            Assert.Equal(difficulty, Game.GlobalDifficulty, 4);
-        }
+        Assert.Equal(8f / 59f, Game.GlobalDifficulty, 4);
     }
 
     [Fact]

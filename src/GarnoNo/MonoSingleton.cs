@@ -17,11 +17,7 @@ namespace GarnoNo
                 // A destroyed instance compares equal to null, so it is looked up again.
                 if (instance == null)
                 {
-                    var found = FindObjectOfType<T>();
-                    if (found != null)
-                    {
-                        SetInstance(found);
-                    }
+                    SetInstance(FindObjectOfType<T>());
                 }
                 return instance;
             }

@@ -40,7 +40,7 @@ namespace GarnoNo
 
         private T CreateNew<T>() where T : PoolableObject
         {
-            var prefab = prefabs.Find(p => p != null && p.GetType() == typeof(T));
+            var prefab = prefabs.Find(p => p.GetType() == typeof(T));
             return (T)Instantiate(prefab, transform);
         }
     }

@@ -28,7 +28,6 @@ namespace StandIn
             LayerMask.Reset();
             Physics2D.Reset();
             UnityEngine.Random.InitState(UnityEngine.Random.DefaultSeed);
-            Application.targetFrameRate = -1;
             FrameTime = 1f / 60f;
             ResetHooks?.Invoke();
         }

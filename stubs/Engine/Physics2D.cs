@@ -5,20 +5,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
-
-    public enum RigidbodyType2D { Dynamic, Static }
-
     public sealed class Rigidbody2D : Component
     {
         internal Vector2 force;
 
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
         public float gravityScale { get; set; } = 1f;
-        public RigidbodyType2D bodyType { get; set; }
-        public bool simulated { get; set; } = true;
 
         public Vector2 position
         {
@@ -33,11 +26,10 @@ namespace UnityEngine
             set { transform.rotation = Quaternion.Euler(0f, 0f, value); }
         }
 
-        // A force acts over the next step; an impulse changes the velocity now.
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        // A force acts over the next step.
+        public void AddForce(Vector2 force)
         {
-            if (mode == ForceMode2D.Impulse) velocity += force / mass;
-            else this.force += force;
+            this.force += force;
         }
     }
 
@@ -107,26 +99,22 @@ namespace UnityEngine
     public sealed class DistanceJoint2D : Joint2D
     {
         public float distance { get; set; } = 1f;
-        public bool maxDistanceOnly { get; set; }
         public bool autoConfigureDistance { get; set; } = true;
-        public Vector2 anchor { get; set; }
-        public Vector2 connectedAnchor { get; set; }
 
-        internal Vector2 WorldAnchor => transform.TransformPoint(anchor);
-        internal Vector2 ConnectedPoint => connectedBody.transform.TransformPoint(connectedAnchor);
+        internal Vector2 WorldAnchor => transform.position;
+        internal Vector2 ConnectedPoint => connectedBody.transform.position;
 
         // Puts the connected body back on the circle and takes away the velocity that leaves it.
         internal void Constrain()
         {
             var body = connectedBody;
-            if (body.bodyType != RigidbodyType2D.Dynamic) return;
             Vector2 offset = ConnectedPoint - WorldAnchor;
             float length = offset.magnitude;
-            if (length < 1e-6f || (maxDistanceOnly && length <= distance)) return;
+            if (length < 1e-6f) return;
             Vector2 normal = offset / length;
             body.position += normal * (distance - length);
             float radial = body.velocity.x * normal.x + body.velocity.y * normal.y;
-            if (!maxDistanceOnly || radial > 0f) body.velocity -= normal * radial;
+            body.velocity -= normal * radial;
         }
     }
 
@@ -174,8 +162,7 @@ namespace UnityEngine
 
             foreach (var body in live.OfType<Rigidbody2D>())
             {
-                if (!body.simulated || body.bodyType == RigidbodyType2D.Static) continue;
-                if (body.bodyType == RigidbodyType2D.Dynamic) body.velocity += (gravity * body.gravityScale + body.force / body.mass) * dt;
+                body.velocity += (gravity * body.gravityScale + body.force) * dt;
                 body.force = Vector2.zero;
                 body.position += body.velocity * dt;
                 if (body.angularVelocity != 0f) body.rotation += body.angularVelocity * dt;
@@ -183,7 +170,7 @@ namespace UnityEngine
 
             foreach (var joint in joints)
             {
-                if (joint.connectedBody.simulated) joint.Constrain();
+                joint.Constrain();
             }
 
             DetectTriggers(live.OfType<Collider2D>().Where(c => c.enabled).ToList());
@@ -203,11 +190,11 @@ namespace UnityEngine
             var entered = new List<KeyValuePair<Collider2D, Collider2D>>();
             for (int i = 0; i < colliders.Count; i++)
             {
-                if (bodies[i] == null || !bodies[i].simulated) continue;
+                if (bodies[i] == null) continue;
                 for (int j = 0; j < colliders.Count; j++)
                 {
                     // A pair of two bodies is seen once, from the lower index.
-                    if (j == i || (bodies[j] != null && (j < i || bodies[j] == bodies[i] || !bodies[j].simulated))) continue;
+                    if (j == i || (bodies[j] != null && (j < i || bodies[j] == bodies[i]))) continue;
                     Collider2D a = colliders[i], b = colliders[j];
                     if (ignored[a.gameObject.layer, b.gameObject.layer] || !Overlap(shapes[i], shapes[j])) continue;
                     int idA = Math.Min(a.GetInstanceID(), b.GetInstanceID()), idB = Math.Max(a.GetInstanceID(), b.GetInstanceID());

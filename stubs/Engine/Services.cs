@@ -28,7 +28,6 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.IPhonePlayer;
-        public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url) => StandIn.Driver.Output("OpenURL: " + url);
     }
