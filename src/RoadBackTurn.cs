@@ -39,7 +39,7 @@ public class RoadBackTurn : RoadTurn
             EnterRoad.localRotation = Quaternion.Euler(0, 0, 0);
             ExitRoad.localRotation = Quaternion.Euler(0, 0, 0);
         }
-        gameObject.layer = LayerMask.NameToLayer(sortingLayer);
+        SetLayer(sortingLayer);
     }
 
     public override void ShowHighScoreLine(HighScoreLine line)

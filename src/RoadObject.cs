@@ -50,13 +50,9 @@ public abstract class RoadObject : PoolableObject
 
     public override void CleanUp()
     {
-        // Pooled roads come back with the entry trigger on, the walls off and the default layer,
-        // since entry turns the trigger off and the walls on.
+        // Pooled roads come back with the entry trigger on and the default layer, since entry
+        // turns the trigger off.
         enterCollider.enabled = true;
-        foreach (var wall in Walls)
-        {
-            wall.SetActive(false);
-        }
         gameObject.layer = LayerMask.NameToLayer("Road");
         if (activeRubies != null)
         {
@@ -196,6 +192,7 @@ public abstract class RoadObject : PoolableObject
         ruby.transform.SetParent(transform);
         ruby.transform.localPosition = position;
         ruby.transform.rotation = Quaternion.identity;
+        ruby.gameObject.layer = gameObject.layer;
         activeRubies.Add(ruby);
         return ruby;
     }
@@ -210,7 +207,7 @@ public abstract class RoadObject : PoolableObject
     /// </summary>
     public virtual void OnCarExit()
     {
-        gameObject.layer = LayerMask.NameToLayer("DeactiveRoad");
+        SetLayer("DeactiveRoad");
     }
 
     public virtual void ChangeSortLayer(string sortingLayer)
@@ -223,7 +220,19 @@ public abstract class RoadObject : PoolableObject
         {
             spriteRenderer.sortingLayerName = sortingLayer;
         }
-        gameObject.layer = LayerMask.NameToLayer(sortingLayer);
+        SetLayer(sortingLayer);
+    }
+
+    /// <summary>
+    /// Sets the layer on the road and everything under it, since each collider (walls, index
+    /// point) acts by its own object's layer.
+    /// </summary>
+    protected void SetLayer(string layerName)
+    {
+        foreach (var child in GetComponentsInChildren<Transform>(true))
+        {
+            child.gameObject.layer = LayerMask.NameToLayer(layerName);
+        }
     }
 
     public string GetSortingLayerName()

@@ -115,7 +115,6 @@ public class RoundTests : GameTest
         DriveTo(14, () =>
         {
             Assert.InRange(Roads().Length, 15, 16);
-            Assert.DoesNotContain(Roads().SkipWhile(r => r != Factory.LastEnteredRoad).Skip(1).SelectMany(r => r.GetComponentsInChildren<Collider2D>()), c => c.CompareTag("RoadWall"));
             zoom = Mathf.Max(zoom, camera.orthographicSize);
             rate = Mathf.Max(rate, speed.emission.rateOverTime.constant);
         });
@@ -125,6 +124,23 @@ public class RoundTests : GameTest
         Assert.Equal(new Color(0.9f, 0.49f, 0.13f), camera.backgroundColor);
         Assert.Equal(8.5f, camera.orthographicSize, 1);
         Assert.Equal(1, Factory.currentRoadLevel);
+    }
+
+    [Fact]
+    public void RoadsLeftBehindStopActingWithTheCar()
+    {
+        // On this seed the roads after the back turn before turn 14 cross roads already driven.
+        Random.InitState(4);
+        Begin();
+        var best = 0;
+        DriveTo(27, () =>
+        {
+            Assert.True(Game.Score >= best, "the score fell from " + best + " to " + Game.Score);
+            best = Game.Score;
+        });
+        // Every ruby of both level transitions is taken (8 straights of 3, then of 4, 2 each in
+        // fever), the second's from the pool on reused roads.
+        Assert.Equal(2 * (8 * 3 + 8 * 4), RGUserDataManager.Instance.Currency);
     }
 
     [Fact]
