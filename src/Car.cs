@@ -119,10 +119,12 @@ public class Car : RGMonoBehaviour {
                     hasCorrectAngle = angleBetweenVector2 > pivotAngle - 180 && angleBetweenVector2 < pivotAngle;
                 } else {
                     // eulerAngles.z is 0 to 360; above 180 it is shifted to a negative angle so it
-                    // compares with targetAngle, e.g. 300 becomes -60.
+                    // compares with targetAngle, e.g. 300 becomes -60. A targetAngle above the pivot
+                    // is taken a whole turn lower, so the window may reach below -180.
                     if (road.localRotation.eulerAngles.z > 180) {
                         pivotAngle = road.localRotation.eulerAngles.z - 360;
                     }
+                    if (targetAngle > pivotAngle) targetAngle -= 360;
                     hasCorrectAngle = targetAngle <= pivotAngle && targetAngle >= pivotAngle - 180;
                 }
                 

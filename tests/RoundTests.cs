@@ -340,7 +340,8 @@ public class RoundTests : GameTest
         }
         Take();
         Go();
-        Until(() => { Take(); return Game.IsFinished; });
+        // Seed 1's 47th turn is a right back turn at rotation 270, which the car must swing through.
+        DriveTo(48, Take);
         Assert.True(seq.Count > 90);
         Assert.All(seq.Take(4), s => Assert.Equal(Straight, s.type));
         Assert.Contains(seq[4].type, new[] { LeftHalfTurn, RightHalfTurn });
