@@ -354,9 +354,9 @@ public class Car : RGMonoBehaviour {
                 direction = transMatrix * Vector3.up;
             }
             
-            // Tethered speed grows with rope length: 1x at 1.5 units or less, 1.5x at 4.5 or more,
-            // e.g. 3 units gives 1.25x.
-            float dist = (pin.transform.position - transform.position).xy().magnitude;
+            // Tethered speed grows with rope length: 1x at 1.5 units or less (or with no pin), 1.5x
+            // at 4.5 or more, e.g. 3 units gives 1.25x.
+            float dist = pin != null ? (pin.transform.position - transform.position).xy().magnitude : 0f;
             float d = Mathf.InverseLerp(1.5f, 4.5f, dist);
             float val = Mathf.Lerp(1f, 1.5f, d);
             

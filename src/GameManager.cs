@@ -447,7 +447,7 @@ public class GameManager : MonoSingleton<GameManager>
     /// </summary>
     void FeverEnd()
     {
-        iTween.StopByName(gameObject, "FeverAlpha");
+        iTween.StopByName(gameObject, "FeverStart");
 
         IsFeverMode = false;
 

@@ -390,7 +390,8 @@ public class RoadFactory : MonoSingleton<RoadFactory>
         {
             road.ChangeSortLayer("Road");
         }
-        // The handler is removed in CarEntered after the first entry, so each road reports once.
+        // The handler is removed in CarEntered after the first entry, or when the road is recycled
+        // unentered, so each road reports once.
         road.OnCarEntered += CarEntered;
         lastRoad = road.GetEndPoint();
         activeRoads.Add(road);
@@ -455,6 +456,7 @@ public class RoadFactory : MonoSingleton<RoadFactory>
             {
                 activeRoads.RemoveAt(0);
                 firstActiveObject.Deactivate();
+                firstActiveObject.OnCarEntered -= CarEntered;
                 PickARandomRoad();
             }
         }

@@ -50,9 +50,13 @@ public abstract class RoadObject : PoolableObject
 
     public override void CleanUp()
     {
-        // Pooled roads come back with the entry trigger on and the default layer, since entry
-        // turns the trigger off.
+        // Pooled roads come back with the entry trigger on, the walls off and the default layer,
+        // since entry turns the trigger off and the walls on.
         enterCollider.enabled = true;
+        foreach (var wall in Walls)
+        {
+            wall.SetActive(false);
+        }
         gameObject.layer = LayerMask.NameToLayer("Road");
         if (activeRubies != null)
         {

@@ -14,6 +14,8 @@ public class StartLine : RGMonoBehaviour {
     /// </summary>
     private void OnTriggerEnter2D(Collider2D collision) {
         if (collision.CompareTag("Car")) {
+            // The trigger is turned off so a second contact does not restart the fade.
+            GetComponent<Collider2D>().enabled = false;
             cameraFollow.StartFollowing();
             HideElements();
         }

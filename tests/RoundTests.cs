@@ -115,6 +115,9 @@ public class RoundTests : GameTest
         DriveTo(14, () =>
         {
             Assert.InRange(Roads().Length, 15, 16);
+            // An entry reports once, so the road the car is on never counts as left behind.
+            Assert.NotEqual(GameScene.DeactiveRoadLayer, Factory.LastEnteredRoad.gameObject.layer);
+            Assert.DoesNotContain(Roads().SkipWhile(r => r != Factory.LastEnteredRoad).Skip(1).SelectMany(r => r.GetComponentsInChildren<Collider2D>()), c => c.CompareTag("RoadWall"));
             zoom = Mathf.Max(zoom, camera.orthographicSize);
             rate = Mathf.Max(rate, speed.emission.rateOverTime.constant);
         });
