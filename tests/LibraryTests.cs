@@ -146,6 +146,14 @@ public class LibraryTests : GameTest
         Assert.True(cam.enabled);
         Assert.Same(pool.transform, piece.transform.parent);
         Assert.False(piece.gameObject.activeSelf);
+        // A second blur replaces the first capture and destroys it.
+        var first = raw.texture;
+        var d = UI("D", null).Add<PopupBase>();
+        pm.Show(d);
+        Driver.Seconds(0.5f);
+        Assert.True(first == null && raw.texture != null);
+        d.Close();
+        Driver.Frame();
         pm.bgType = PopupBackgroundType.WithDarkBG;
         var c = UI("C", null).Add<PopupBase>();
         pm.Show(c, 0.2f);

@@ -19,6 +19,7 @@ public class BlurOnce : MonoBehaviour
 
   private WaitForSeconds waitTime = new WaitForSeconds(.1f);
   private WaitForEndOfFrame frameEnd = new WaitForEndOfFrame();
+  private Texture2D screenshot;
   
   public void OnEnable()
   {
@@ -51,7 +52,9 @@ public class BlurOnce : MonoBehaviour
     // With a null source, the material draws onto the target, which also becomes the active render
     // texture that ReadPixels reads from.
     Graphics.Blit(null, target, material);
-    var screenshot = new Texture2D(screenWidth, screenHeight, TextureFormat.RGB24, false);
+    // The last capture is destroyed as a new one replaces it, so repeated enables keep only one.
+    if (screenshot != null) Destroy(screenshot);
+    screenshot = new Texture2D(screenWidth, screenHeight, TextureFormat.RGB24, false);
     screenshot.ReadPixels(new Rect(0, 0, screenWidth, screenHeight), 0, 0);
     screenshot.Apply();
 
