@@ -29,9 +29,9 @@ public class Car : RGMonoBehaviour {
     /// Speed factor set from GlobalDifficulty at each index point: lerp 1 to 1.4, so a difficulty
     /// of 0.5 gives 1.2.
     /// </summary>
-    private float gameMultiplayer = 1;
+    private float gameMultiplier = 1;
     
-    // additionalness pack
+    // transition multipliers
     private float additionalVelocity = 1.0f;
     /// <summary>
     /// Transition-only factors: velocity 4 at TransitionStart, back to 1 at TransitionMid; turn 2
@@ -269,21 +269,21 @@ public class Car : RGMonoBehaviour {
         // Tolerance narrows as difficulty rises: 50 degrees at 0, 43 degrees at 1.
         float maxAcceptableAngle = Mathf.Lerp(50, 43, MonoSingleton<GameManager>.Instance.GlobalDifficulty);
         
-        bool isAngleTooButt = Mathf.Abs(degree) > maxAcceptableAngle;
+        bool isAngleTooWide = Mathf.Abs(degree) > maxAcceptableAngle;
         
-        if (isAngleTooButt) return;
+        if (isAngleTooWide) return;
         
-        float curviWurvity = 0;
+        float deadZoneAngle = 0;
         
         Vector2 additionalForce = Vector2.zero;
         
-        if (degree < -curviWurvity) {
-            float lerp = Mathf.InverseLerp(-curviWurvity, -40, degree);
+        if (degree < -deadZoneAngle) {
+            float lerp = Mathf.InverseLerp(-deadZoneAngle, -40, degree);
             // Both lerp ends are 0.1, so the push is a constant 0.1 whatever the angle; only its
             // side depends on the sign.
             additionalForce = Mathf.Lerp(0.1f, 0.1f, lerp) * Vector2.left;
-        } else if (degree > curviWurvity) {
-            float lerp = Mathf.InverseLerp(curviWurvity, 40, degree);
+        } else if (degree > deadZoneAngle) {
+            float lerp = Mathf.InverseLerp(deadZoneAngle, 40, degree);
             additionalForce = Mathf.Lerp(0.1f, 0.1f, lerp) * Vector2.right;
         }
 
@@ -298,7 +298,7 @@ public class Car : RGMonoBehaviour {
         // Rotates the local left or right push into world space by the car's current rotation.
         additionalForce = transMatrix * additionalForce;
         
-        rigidbody2d.velocity += (Vector2)additionalForce;
+        rigidbody2d.velocity += additionalForce;
     }
     
     public void UpdateTireTrailColors(Color color) {
@@ -360,9 +360,9 @@ public class Car : RGMonoBehaviour {
             float d = Mathf.InverseLerp(1.5f, 4.5f, dist);
             float val = Mathf.Lerp(1f, 1.5f, d);
             
-            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, direction * defaultVelocity * gameMultiplayer * val, Time.fixedDeltaTime * turnValue);
+            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, direction * defaultVelocity * gameMultiplier * val, Time.fixedDeltaTime * turnValue);
         } else {
-            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, transform.up * defaultVelocity * gameMultiplayer, Time.fixedDeltaTime * turnValue);
+            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, transform.up * defaultVelocity * gameMultiplier, Time.fixedDeltaTime * turnValue);
         }
     }
     
@@ -414,7 +414,7 @@ public class Car : RGMonoBehaviour {
             MonoSingleton<GameManager>.Instance.Score = indexText.Index;
             
             float difficulty = MonoSingleton<GameManager>.Instance.GlobalDifficulty;
-            gameMultiplayer = Mathf.Lerp(1f, 1.4f, difficulty);
+            gameMultiplier = Mathf.Lerp(1f, 1.4f, difficulty);
             
             if (pointCollider.IsSortChanger) {
                 // Toggles between the "Car" and "OverCar" layers so the car draws above or below
