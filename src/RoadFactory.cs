@@ -410,12 +410,6 @@ public class RoadFactory : MonoSingleton<RoadFactory>
             if (speedParticle != null) speedParticle.StartEmitting(road.transform);
             car.TransitionStart(road);
             levelUIHandler.TransitionStart();
-            var currentLevel = roadLevels.List.ElementAt(currentRoadLevel);
-            var nextPointToChange = 0;
-            if (roadLevels.List.Count > currentRoadLevel + 1)
-            {
-                nextPointToChange = roadLevels.List.ElementAt(currentRoadLevel + 1).PointToChange;
-            }
         }
         else if (road.IsLevelChangerMid)
         {
@@ -480,11 +474,11 @@ public class RoadFactory : MonoSingleton<RoadFactory>
             // Only the entered road and the one after are checked for a pin.
             for (int i = roadIndex; i < Mathf.Min(roadIndex + 2, activeRoads.Count); i++)
             {
-                var highestRoad = activeRoads.ElementAt(i);
-                if (highestRoad.Pin != null)
+                var road = activeRoads.ElementAt(i);
+                if (road.Pin != null)
                 {
-                    highestRoad.ActivatePin();
-                    lastActivePinRoad = highestRoad;
+                    road.ActivatePin();
+                    lastActivePinRoad = road;
                     break;
                 }
             }

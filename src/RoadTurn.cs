@@ -52,7 +52,7 @@ public class RoadTurn : RoadObject
         for (int i = 0; i < count; i++)
         {
             // Points lie on the 4.575 radius arc around the pivot, which sits 4.575 along x.
-            var xPos = 4.575f - ballRadius * Mathf.Sin(Mathf.Deg2Rad * angle);
+            var xPos = ballRadius - ballRadius * Mathf.Sin(Mathf.Deg2Rad * angle);
             var yPos = ballRadius * Mathf.Cos(Mathf.Deg2Rad * angle);
             SpawnRuby(new Vector3(xPos, yPos, 0));
             angle += -minAngle;
