@@ -88,7 +88,7 @@ namespace GarnoNo
         // stays 0, and every result is 0.
         correctedTotalSeconds = correctedTotalSeconds > maximumSecondsAllowed
           ? maximumSecondsAllowed
-          : (ulong)totalSeconds;
+          : correctedTotalSeconds;
         return correctedTotalSeconds;
       }
     }

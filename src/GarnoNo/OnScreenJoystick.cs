@@ -85,9 +85,8 @@ namespace GarnoNo
       // Joystick graphics are visible only while it is pressed.
       var background = GetComponent<Image>();
 
-      var isActive = IsJoystickActive;
-      JoystickHead.enabled = isActive;
-      background.enabled = isActive;
+      JoystickHead.enabled = IsJoystickActive;
+      background.enabled = IsJoystickActive;
     }
 
     private void HandleSmoothing()
