@@ -25,7 +25,7 @@ public static class GameScene
 
     // Road numbers from the code: half width, straight length, turn radius, back turn radius and
     // the back turn's entry length.
-    const float W = 1.3f, L = 4.25f, R = 4.575f, BR = 3.305f, BL = 4.25f * 1.278f;
+    const float W = 1.3f, L = 4.25f, R = 4.575f, BR = 3.305f, BL = L * 1.278f;
 
     static GameObject prefabs;
     static GameSettings settings;

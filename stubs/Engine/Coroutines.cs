@@ -118,7 +118,7 @@ namespace UnityEngine
             }
         }
 
-        // Frame step 5: coroutines waiting on null, WaitForSeconds or another coroutine; then Invoke timers.
+        // After Update each frame: coroutines waiting on null, WaitForSeconds or another coroutine; then Invoke timers.
         internal static void ResumeAfterUpdate()
         {
             running.RemoveAll(c => c.done);
