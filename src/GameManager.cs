@@ -44,9 +44,9 @@ public class GameManager : MonoSingleton<GameManager>
     int score;
 
     /// <summary>
-    /// This values is zero between [0,1], which represents the state of fever mode.
-    /// When the player first enters fever mode, this value is immediately set to 1.
-    /// When the player exits fever mode, this value is smoothly lifted to 0.
+    /// This value is between [0,1] and represents the state of fever mode.
+    /// When the player first enters fever mode, this value is raised to 1 over 0.5 s.
+    /// When the player exits fever mode, this value is smoothly lowered to 0.
     /// </summary>
     [SerializeField][ReadOnly]
     private float feverDial;
